@@ -1,0 +1,9 @@
+namespace EuchreViewModels
+{
+    public class EuchreMainViewModel : CardGame.ViewModels.MainViewModel
+    {
+        public EuchreMainViewModel()
+        {
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace EuchreViewModels
+{
+    class EuchreSettingsViewModel : CardGame.ViewModels.SettingsViewModel
+    {
+        public EuchreSettingsViewModel()
+        {
+
+        }
+    }
+}
