@@ -169,10 +169,10 @@ namespace CardGame
             }
         }
 
-        //In a session, a seat that the host's computer doesn't play moves through the handlers.
+        //As in EuGame's bidding: in a session, a seat that the computer doesn't play moves through the handlers.
         private bool Remote(int seat)
         {
-            return !King9Companions.IsSolo() && !(King9Companions.IsHost() && King9Companions.myGameData.Players[seat].dogbot);
+            return !((autoplay && seat == 0) || King9Companions.IsSolo() || (King9Companions.IsHost() && King9Companions.myGameData.Players[seat].dogbot));
         }
 
         //Show the user the suggested move and wait for the tap.

@@ -118,7 +118,10 @@ namespace EuchreGame
                 {
                     dummyBidCard = GetCard(lowTrumpRank, bidsuit);
                 }
-                if (companions != null) Task.Run(() => companions.Bid(King9Companions.IsHost() ? whoseTurn : King9Companions.playerNumber, dummyBidCard, alone).Wait());
+                //Take the seat and alone now: the task runs after the bidding has moved on.
+                int bidder = King9Companions.IsHost() ? whoseTurn : King9Companions.playerNumber;
+                bool bidAlone = alone;
+                if (companions != null) Task.Run(() => companions.Bid(bidder, dummyBidCard, bidAlone).Wait());
                 PostBid();
             }
         }
