@@ -11,76 +11,61 @@ public class UserSeatTests
         Assert.DoesNotMatch(@"[A-Z]{2,}_|\[", text);
     }
 
-    [Theory]
-    [InlineData(true)]
-    [InlineData(false)]
-    public void TheUserBidsAndTheBidIsJudged(bool takeSuggestion)
+    //The user deals and holds A♠ K♠ 9♥ 10♥ 9♦ with the 9♠ up; the others pass and West leads the A♥.
+    private const string UserDeals = "AS KS 9H TH 9D  TS AH KH QH JH  QS 9C TC QC KC  AC TD QD KD AD  9S  JS JC JD";
+
+    private static DogTrainingItem Decision(int n)
     {
-        var game = Table.New(dealer: 3, autoplay: false);
-        game.Deal(Table.Deck(Table.OrderUp));
+        return Game.handHistoryList.OfType<DogTrainingItem>().ElementAt(n);
+    }
+
+    [Fact]
+    public void TheUserBidsDiscardsAndPlaysWithTheTrainersSuggestions()
+    {
+        var game = Table.New(dealer: 0, autoplay: false);
+        game.Deal(Table.Deck(UserDeals));
         Assert.True(game.vm.Bid1Vis && game.vm.BidVis && game.vm.PlayVis);
         Assert.StartsWith("Order up ♠", game.vm.Spoiler);
         Readable(game.vm.Spoiler);
 
-        if (takeSuggestion)
-            game.HandlePlayerBid(0, game.d.cards[20], false);
-        else
-            game.HandlePlayerBid(0, null, false);
-
-        var item = Game.handHistoryList.OfType<DogTrainingItem>().First();
-        Assert.False(game.vm.Bid1Vis);
-        if (takeSuggestion)
-        {
-            //East buries a card and the user leads.
-            Assert.Equal(1, item.Success);
-            Assert.Contains("Well played", game.vm.Suggest);
-            Assert.Equal(3, game.d.cards[20].whoBuriedMe);
-            Assert.Equal("Your lead", game.vm.South);
-        }
-        else
-        {
-            Assert.Equal(0, item.Success);
-            Assert.Equal(game.training.GetImg(item.Id, "FailImg") + ".png", game.vm.SouthImg);
-            Assert.True(game.startRound2);
-        }
-    }
-
-    [Fact]
-    public void TheUserDiscardsAsDealer()
-    {
-        var game = Table.New(dealer: 0, autoplay: false);
-        game.Deal(Table.Deck(Table.WestAlone));
+        game.HandlePlayerBid(0, game.d.cards[20], false);
+        Assert.Equal(1, Decision(0).Success);
+        Assert.Contains("Well played", game.vm.Suggest);
         Assert.Equal("Discard a card", game.vm.South);
         Assert.StartsWith("Discard 9♦", game.vm.Spoiler);
         Readable(game.vm.Spoiler);
 
-        game.UserDiscarded(4).Wait();
-
-        Assert.Equal("9♦", game.d.cards[20].name);
-        Assert.Equal(0, game.d.cards[20].whoBuriedMe);
+        game.UserDiscarded(game.d.cards.IndexOf(game.Find("9♦"))).Wait();
+        Assert.Equal(1, Decision(1).Success);
+        Assert.Equal((0, "9♦"), (game.d.cards[20].whoBuriedMe, game.d.cards[20].name));
         Assert.Contains(game.Find("9♠"), game.d.cards.GetRange(0, 5));
-        Assert.Equal(1, Game.handHistoryList.OfType<DogTrainingItem>().Single(i => i.Id == "DISCARD").Success);
         Assert.Equal("Your play", game.vm.South);
+        Assert.Equal(Suit.Hearts, game.leadSuit);
+        Assert.StartsWith("Play ", game.vm.Spoiler);
+
+        //A spade can't be played while the user holds hearts.
+        game.UserPlayed(game.Find("A♠"));
+        Assert.Equal("You must follow ♥", game.vm.South);
+        Assert.False(game.Find("A♠").used);
+        Assert.True(game.enableUser);
+
+        game.UserPlayed(game.suggest);
+        Assert.Equal(1, Decision(2).Success);
+        Assert.Equal(4, game.cardsLeft);
     }
 
     [Fact]
-    public void TheUserMustFollowSuit()
+    public void ABidAgainstTheSuggestionIsMarkedAFailure()
     {
         var game = Table.New(dealer: 0, autoplay: false);
-        game.Deal(Table.Deck(Table.WestAlone));
-        game.UserDiscarded(4).Wait();
-        Assert.Equal(Suit.Spades, game.leadSuit);
+        game.Deal(Table.Deck(UserDeals));
 
-        //The 9 of spades (the picked-up card) must follow the trump lead.
-        game.UserPlayed(game.Find("9♥"));
-        Assert.Equal("You must follow ♠", game.vm.South);
-        Assert.False(game.Find("9♥").used);
-        Assert.True(game.enableUser);
+        game.HandlePlayerBid(0, null, false);
 
-        game.UserPlayed(game.Find("9♠"));
-        Assert.True(game.Find("9♠").used);
-        Assert.Equal(1, game.players[1].tricks);
-        Assert.Equal(1, Game.handHistoryList.OfType<DogTrainingItem>().Single(i => i.Played == game.Find("9♠")).Success);
+        Assert.Equal(0, Decision(0).Success);
+        Assert.Equal(game.training.GetImg(Decision(0).Id, "FailImg") + ".png", game.vm.SouthImg);
+        Assert.False(game.vm.Bid1Vis);
+        Assert.True(game.startRound2);
     }
 
     [Fact]
