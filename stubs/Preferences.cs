@@ -8,7 +8,7 @@ namespace Microsoft.Maui.Storage
 {
     public static class Preferences
     {
-        public static string Folder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Euchre");
+        public static string Folder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.DoNotVerify), "Euchre");
 
         public static T Get<T>(string key, T defaultValue, string sharedName = null)
         {
