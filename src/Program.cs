@@ -16,7 +16,6 @@ namespace EuchreGame
         private static readonly EuchreSettingsViewModel settings = new EuchreSettingsViewModel();
         private static readonly EuGame game = new EuGame { vm = vm };
         private static readonly string[] seats = { "South", "West", "North", "East" };
-        private static readonly string[] names = { "You", "West", "Partner", "East" };
 
         private const string Help = "Commands: pass | order [alone] | name <spades|hearts|clubs|diamonds> [alone] | discard <1-5> | play <1-5>\n" +
             "          next (next hand) | end (end the game now) | settings [<name> <value>] | opponents | quit";
@@ -133,10 +132,10 @@ namespace EuchreGame
         private static void Show()
         {
             Console.WriteLine();
-            for (int i = 0; i < names.Length; i++)
+            for (int i = 0; i < seats.Length; i++)
             {
                 string s = seats[i];
-                string line = names[i].PadRight(8) + (vm.Get<bool>(s + "DealVis") ? "(dealer) " : "");
+                string line = game.players[i].name.PadRight(8) + (vm.Get<bool>(s + "DealVis") ? "(dealer) " : "");
                 if (i > 0)
                     line += Text(vm.Get<string>(s));
                 if (vm.Get<bool>(s + "cardVis"))

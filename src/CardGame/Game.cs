@@ -126,7 +126,6 @@ namespace CardGame
             {
                 if (dealer == 0 && !autoplay)
                 {
-                    whoseTurn = 0;
                     suggest = SelectDiscard(0);
                     Prompt("Discard a card");
                     return;
@@ -295,8 +294,6 @@ namespace CardGame
                 players[i].played = null;
             }
             leader = winner;
-            hPC = null;
-            hPR = -1;
         }
 
         //The hand is over: the deal moves on. The tricks stay until the next deal.
