@@ -20,7 +20,7 @@ public class UserSeatTests
     }
 
     [Fact]
-    public void TheUserBidsDiscardsAndPlaysWithTheTrainersSuggestions()
+    public async Task TheUserBidsDiscardsAndPlaysWithTheTrainersSuggestions()
     {
         var game = Table.New(dealer: 0, autoplay: false);
         game.Deal(Table.Deck(UserDeals));
@@ -35,7 +35,7 @@ public class UserSeatTests
         Assert.StartsWith("Discard 9♦", game.vm.Spoiler);
         Readable(game.vm.Spoiler);
 
-        game.UserDiscarded(game.d.cards.IndexOf(game.Find("9♦"))).Wait();
+        await game.UserDiscarded(game.d.cards.IndexOf(game.Find("9♦")));
         Assert.Equal(1, Decision(1).Success);
         Assert.Equal((0, "9♦"), (game.d.cards[20].whoBuriedMe, game.d.cards[20].name));
         Assert.Contains(game.Find("9♠"), game.d.cards.GetRange(0, 5));
