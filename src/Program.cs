@@ -120,7 +120,7 @@ namespace EuchreGame
                 {
                     p.SetValue(settings, Convert.ChangeType(w[2], p.PropertyType));
                 }
-                catch (FormatException)
+                catch (Exception e) when (e is FormatException || e is OverflowException)
                 {
                     return p.Name + " takes a " + (p.PropertyType == typeof(bool) ? "true or false" : "number") + ".";
                 }

@@ -2095,7 +2095,7 @@ namespace EuchreGame
         //Does the current player hold another unused card equivalent to c?
         private bool EquivExists(Card c)
         {
-            for (int i = whoseTurn * cardsPP; i < NextPlayer(whoseTurn) * cardsPP; i++)
+            for (int i = whoseTurn * cardsPP; i < (whoseTurn + 1) * cardsPP; i++)
             {
                 if (!Used(d.cards[i]) && d.cards[i] != c)
                 {
@@ -2153,6 +2153,7 @@ namespace EuchreGame
                     else
                     {
                         AddAdvice("3RD_ALONE_NEXT");
+                        whoseTurn = tw;
                         return high[leftSuit];
                     }
                 }
@@ -3244,8 +3245,8 @@ namespace EuchreGame
                         players[1].wins++;
                         players[3].wins++;
 
-                        players[0].scoredDefeats += players[1].defeats;
-                        players[2].scoredDefeats += players[3].defeats;
+                        players[0].scoredDefeats += players[0].defeats;
+                        players[2].scoredDefeats += players[2].defeats;
                         r = "They took the game" + (players[0].defeats > 0 ? ", and " + (players[0].defeats) + " euchre" + (players[0].defeats == 1 ? "" : "s") :
                             ", but at least you never got euchred.");
                     }

@@ -182,6 +182,18 @@ public class GameTests
         Assert.False(game.Equivalent(ace, game.Find("A♥")));
     }
 
+    //North takes up diamonds; East, the last seat, leads the king of K♣ Q♣ 9♣, as good as the queen.
+    [Fact]
+    public void EastLeadsTheHighOfEquivalentCards()
+    {
+        var game = Table.New(dealer: 2, autoplay: false);
+        game.Deal(Table.Deck("9S TC KD AC JD  QS JC JH KS AS  KH TS QH 9D TD  QC JS 9C QD KC  AD  9H AH TH"));
+        game.HandlePlayerBid(0, null, false);
+
+        Assert.Equal((2, Suit.Diamonds), (game.caller, game.trumpSuit));
+        Assert.Equal("K♣", game.players[3].played.name);
+    }
+
     [Fact]
     public void AVirtualAceHasNoHigherCardStillInPlay()
     {
