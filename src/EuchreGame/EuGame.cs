@@ -3163,7 +3163,7 @@ namespace EuchreGame
                 ev = " made it";
                 if (alone)
                     ev += " alone";
-                if ((int)players[caller].tricks == 5)
+                if (players[caller].tricks == 5)
                 {
                     players[caller].nMadeAll++;
                     if (alone)
@@ -3213,22 +3213,22 @@ namespace EuchreGame
             int WIN_SCORE = SettingsGet("WinScore", 10);
             if (hResult == null)
             {
-                WIN_SCORE = Math.Max((int)players[0].score, (int)players[1].score);
+                WIN_SCORE = Math.Max(players[0].score, players[1].score);
             }
             //Use the same scoring system as before for game over.
             string r = "";
 
-            if ((int)players[0].score >= WIN_SCORE || (int)players[1].score >= WIN_SCORE)
+            if (players[0].score >= WIN_SCORE || players[1].score >= WIN_SCORE)
             {
                 for (int hi = 0; hi < players.Count; hi++)
                 {
-                    players[hi].totalGameScore += Math.Min((int)players[hi].score, WIN_SCORE);
+                    players[hi].totalGameScore += Math.Min(players[hi].score, WIN_SCORE);
                 }
-                if ((int)players[0].score == (int)players[1].score)
+                if (players[0].score == players[1].score)
                     r = "Game ended in a draw.";
                 else
                 {
-                    if ((int)players[0].score >= WIN_SCORE)
+                    if (players[0].score >= WIN_SCORE)
                     {
                         players[0].wins++;
                         players[2].wins++;
