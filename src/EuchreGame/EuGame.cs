@@ -444,7 +444,7 @@ namespace EuchreGame
                     if (HasAce(originalLeftSuit == Suit.Hearts || originalLeftSuit == Suit.Diamonds))
                     {
                         SetCardRanks(bestIfPassedSuit);
-                        EvaluateForBid(who); ;
+                        EvaluateForBid(who);
 
                         if (ntrump >= 2 && trumpPts >= 5)
                         {
@@ -2088,8 +2088,7 @@ namespace EuchreGame
             else
                 leftSuit = Suit.Clubs;
 
-            Action<Card> SetRankValue = new Action<Card>(SetRank);
-            d.cards.ForEach(SetRankValue);
+            d.cards.ForEach(SetRank);
         }
 
         //Does the current player hold another unused card equivalent to c?
