@@ -18,7 +18,7 @@ namespace EuchreGame
             lowTrumpRank = 6;
             decksize = 24;
             nPlayers = 4;
-            for (int i = 0; i < 4; i++)
+            for (int i = 0; i < nPlayers; i++)
             {
                 players.Add(new Player(i, IQs[i], names[i]));
             }
@@ -42,7 +42,7 @@ namespace EuchreGame
             upCard = d.cards[20];
             trumpSuit = d.cards[20].displaySuit;
             SetCardRanks(trumpSuit);
-            d.SortCards(0, 5);
+            d.SortCards(0, cardsPP);
             RefreshHand();
 
             if (dealer == 0)
@@ -637,7 +637,7 @@ namespace EuchreGame
 
             int points = 0;
             int tc = 0;
-            for (int i = who * 5; i < who * 5 + 5; i++)
+            for (int i = who * cardsPP; i < who * cardsPP + cardsPP; i++)
             {
                 Card c = d.cards[i];
                 points += c.value;
@@ -698,7 +698,7 @@ namespace EuchreGame
                 partner = (whoseTurn + 2) % 4;
                 trumpSuit = bidsuit;
                 SetCardRanks(trumpSuit);
-                d.SortCards(0, 5);
+                d.SortCards(0, cardsPP);
                 RefreshHand();
                 //Since dealer must discard the face-up card if it is picked up in front of them,
                 // set a flag for that as opposed to folding if it is called.
@@ -836,7 +836,7 @@ namespace EuchreGame
             players[0].played = d.cards[cardNum];
             d.cards[cardNum] = d.cards[20];
             d.cards[20] = players[0].played;
-            d.SortCards(0, 5);
+            d.SortCards(0, cardsPP);
             RefreshHand();
             vm.South = players[0].response;
             vm.SouthDealVis = false;
@@ -1344,7 +1344,7 @@ namespace EuchreGame
                         else if (realAces == 1)
                         {
                             AddAdvice("LEAD_NOT_ACE");
-                            for (int i1 = leader * 5; i1 < (leader + 1) * 5; i1++)
+                            for (int i1 = leader * cardsPP; i1 < (leader + 1) * cardsPP; i1++)
                             {
                                 if (d.cards[i1].suit != bidsuit && (d.cards[i1].suit != highSuit.suit) && nSuit[d.cards[i1].suit] == 1)
                                 {
@@ -1360,7 +1360,7 @@ namespace EuchreGame
                                 AddAdvice("LEAD_SINGLE");
                             else
                             {
-                                for (int i1 = leader * 5; i1 < (leader + 1) * 5; i1++)
+                                for (int i1 = leader * cardsPP; i1 < (leader + 1) * cardsPP; i1++)
                                 {
                                     if (d.cards[i1].suit != bidsuit && (d.cards[i1].suit != highSuit.suit) && nSuit[d.cards[i1].suit] >= 2 && d.cards[i1].rank <= lowTrumpRank - 3)
                                     {
@@ -1377,7 +1377,7 @@ namespace EuchreGame
                                 }
                                 if (choice == null)
                                 {
-                                    for (int i1 = leader * 5; i1 < (leader + 1) * 5; i1++)
+                                    for (int i1 = leader * cardsPP; i1 < (leader + 1) * cardsPP; i1++)
                                     {
                                         if (d.cards[i1].suit != bidsuit && (d.cards[i1].suit != highSuit.suit) && nSuit[d.cards[i1].suit] >= 2 && d.cards[i1].rank <= lowTrumpRank - 3)
                                         {
@@ -1829,7 +1829,7 @@ namespace EuchreGame
                 if (nSuit[junkCard.suit] != cardsLeft - trump.Count && !adviceIds.Contains("NEW_SUIT"))
                     AddAdvice("NEW_SUIT");
             }
-            for (int i = leader * 5; i < (leader + 1) * 5; i++)
+            for (int i = leader * cardsPP; i < (leader + 1) * cardsPP; i++)
             {
                 if (Used(d.cards[i]))
                     continue;
