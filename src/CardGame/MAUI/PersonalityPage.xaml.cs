@@ -10,7 +10,7 @@ public partial class PersonalityPage : ContentPage
 {
     private void InitializeComponent()
     {
-        var fieldGreen = new Color(0.47058824f, 0.5372549f, 0.43137255f, 1f);
+        var fieldGreen = Color.FromRgb(120, 137, 110);
 
         Resources = new ResourceDictionary
         {
@@ -150,10 +150,10 @@ public partial class PersonalityPage : ContentPage
         detector.Children.Add(Legend(1, "Picker's\nTeam", Colors.Red, Colors.White));
         detector.Children.Add(Legend(2, "Almost\nCertain", Colors.Orange, Colors.Black));
         detector.Children.Add(Legend(3, "Very\nSuspicious", Colors.Yellow, Colors.Black));
-        detector.Children.Add(Legend(4, "⬆\uFE0F", new Color(0.6666667f, 1f, 0f, 1f), Colors.White));
+        detector.Children.Add(Legend(4, "⬆\uFE0F", Color.FromRgb(170, 255, 0), Colors.White));
         detector.Children.Add(Legend(5, "Neutral/\nUnknown", Colors.Green, Colors.White));
-        detector.Children.Add(Legend(6, "⬇\uFE0F", new Color(0.0627451f, 0.3137255f, 0.0627451f, 1f), Colors.White));
-        detector.Children.Add(Legend(7, "Probably\nDefense", new Color(0f, 0.1882353f, 0.4392157f, 1f), Colors.White));
+        detector.Children.Add(Legend(6, "⬇\uFE0F", Color.FromRgb(16, 80, 16), Colors.White));
+        detector.Children.Add(Legend(7, "Probably\nDefense", Color.FromRgb(0, 48, 112), Colors.White));
         detector.Children.Add(Legend(8, "Likely\nDefense", Colors.Black, Colors.White));
 
         var defense = StyledLabel("LabelStyleMS");
