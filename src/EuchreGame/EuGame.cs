@@ -6,7 +6,7 @@ namespace EuchreGame
 {
     public class EuGame : Game
     {
-        private CardGame.Suit leftSuit, tempTrump, originalLeftSuit;
+        private Suit leftSuit, tempTrump, originalLeftSuit;
         private readonly string[] names = { "You", "West", "Partner", "East" };
         private readonly int[] IQs = { 3, 1, 2, 0 };
         private Card prevUpCard;
